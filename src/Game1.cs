@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Storage;
 using System.IO;
 using System.Xml.Serialization;
@@ -1425,6 +1424,20 @@ namespace Bloody_Mary
         #endregion
 		
 		#region Highscores Screen
+		
+		/// <summary>
+		/// This fills the per-row values that Highscores_Draw reads: the score in five digits, as the
+		/// in-game counter shows it, and the name's text scale.
+		/// </summary>
+		private void Highscores_Init()
+		{
+			Highscore.Scale = new float[Highscore.Score.Length];
+			for (int q = 0; q < Highscore.Score.Length; q++)
+			{
+				Highscore.Display[q] = Highscore.Score[q].Score.ToString("00000");
+				Highscore.Scale[q] = 0.75f;
+			}
+		}
 		
 		private void Highscores_Nav()
 		{

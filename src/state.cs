@@ -2,11 +2,15 @@ namespace Bloody_Mary
 {
     public enum state
     {
+        /// <summary>
+        /// Load is listed first, so an unset state value means Load.
+        /// </summary>
         Load,
         Splash,
         Title,
         MIROVIA,
         Play,
+        SDG,
         Bloody_Mary,
         Highscores,
         /// <summary>
