@@ -1408,14 +1408,14 @@ namespace Bloody_Mary
 
         /// <summary>
         /// This left-pads the score to five digits. For a score of 250, the last three zeros of
-        /// "00000" are removed and "250" is appended, giving "00250".
+        /// "00000" are removed and "250" is appended, giving "00250". A longer score is shown whole.
         /// </summary>
         private void Update_Score_Display()
         {
             string Value = Score.ToString();
             int Length = Value.Length;
             Score_Display = "00000";
-            Score_Display = Score_Display.Remove(Score_Display.Length - Length, Length);
+            Score_Display = Score_Display.Remove(Math.Max(Score_Display.Length - Length, 0));
             Score_Display += Value;
         }
 

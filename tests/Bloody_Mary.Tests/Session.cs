@@ -4,6 +4,7 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.GamerServices;
 using Xunit;
 
@@ -197,6 +198,8 @@ namespace Bloody_Mary.Tests
         {
             Guide.IsTrialMode = true;
             Game.Dispose();
+            // Game.Dispose shuts OpenAL down for good; this lets the next Game1 in the process start it again.
+            typeof(SoundEffect).GetField("_systemState", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
         }
     }
 }
