@@ -323,7 +323,8 @@ namespace Bloody_Mary.Tests
                 s.To_Play();
                 s.Win_Round();
                 s.Press(Session.X);
-                while (s.Get<bool>("Game_Over") == false) s.Miss();
+                for (int m = 0; m < 12 && s.Get<bool>("Game_Over") == false; m++) s.Miss();
+                Assert.True(s.Get<bool>("Game_Over"), "fear " + s.Get<float>("Fear_Target") + " round " + s.Get<int>("Round") + " begin " + s.Get<bool>("Round_Begin"));
                 score = s.Get<int>("Score");
                 s.Press(Session.X);
                 Assert.True(Guide.IsVisible);
