@@ -948,7 +948,7 @@ namespace Bloody_Mary
             Ghost_Pool = new List<int>();
             for (t = 0; t < Max_Ghosts; t++)
             {
-            	int select = MyMath.GetRandomInteger(0, temp.Count - 1);
+            	int select = MyMath.GetRandomInteger(0, temp.Count);
             	Ghost_Pool.Add(temp[select]);
             	temp.RemoveAt(select);
             }			
@@ -965,7 +965,7 @@ namespace Bloody_Mary
 			Found = new List<bool>();
 			for (int b = 0; b < Ghosts_At_Once; b++)
 			{
-				int Select = MyMath.GetRandomInteger(0, Ghost_Pool.Count - 1);
+				int Select = MyMath.GetRandomInteger(0, Ghost_Pool.Count);
 				Ghosts.Add(Ghost_Pool[Select]);
 				Ghost_Pool.RemoveAt(Select);
 				Found.Add(false);
@@ -1117,7 +1117,7 @@ namespace Bloody_Mary
                             else
                             {
                                 Round_Begin = true;
-                                if (player.State == MediaState.Playing && player.Video == video_intro[3]) player.Play(video_between[MyMath.GetRandomInteger(0, video_between.Length - 1)]);
+                                if (player.State == MediaState.Playing && player.Video == video_intro[3]) player.Play(video_between[MyMath.GetRandomInteger(0, video_between.Length)]);
                                 //The Score is only incremented after a round - if you fail to make time, then you don't gain any points.
                                 if (Round > 0) Score += ((int)(Ghost_Fade_Max - Ghost_Fade) / 5) * 25;
                                 New_Round();
@@ -1147,7 +1147,7 @@ namespace Bloody_Mary
 							// starts unless one is already playing.
 							if (Is_Miss)
 							{
-                                if (player.Video != video_losing[0] && player.Video != video_losing[1] && player.Video != video_losing[2] && player.Video != video_losing[3] && player.Video != video_losing[4] && player.Video != video_losing[5] && player.Video != video_losing[6]) player.Play(video_losing[MyMath.GetRandomInteger(0, video_losing.Length - 1)]);
+                                if (player.Video != video_losing[0] && player.Video != video_losing[1] && player.Video != video_losing[2] && player.Video != video_losing[3] && player.Video != video_losing[4] && player.Video != video_losing[5] && player.Video != video_losing[6]) player.Play(video_losing[MyMath.GetRandomInteger(0, video_losing.Length)]);
 	                            Add_Fear(0.1f);
 								Warning_Init(image_miss, Reticle_Position);
                                 MySoundBank.PlayCue("hit");
@@ -1156,7 +1156,7 @@ namespace Bloody_Mary
 							{
                                 // When every sign is found, the round is won. A game clip follows
                                 // about one time in two, because Next(1, 3) returns 1 or 2.
-                                if (MyMath.GetRandomInteger(1, 3) == 1) player.Play(video_game[MyMath.GetRandomInteger(0, video_game.Length - 1)]);
+                                if (MyMath.GetRandomInteger(1, 3) == 1) player.Play(video_game[MyMath.GetRandomInteger(0, video_game.Length)]);
 								Round_Begin = false;
 								Win_Round = true;
 							}
@@ -1168,7 +1168,7 @@ namespace Bloody_Mary
                         {
                             // This keeps a between-rounds clip looping in the mirror while the
                             // round's timer runs.
-                            if (player.State == MediaState.Stopped) player.Play(video_between[MyMath.GetRandomInteger(0, video_between.Length - 1)]);
+                            if (player.State == MediaState.Stopped) player.Play(video_between[MyMath.GetRandomInteger(0, video_between.Length)]);
                             Ghost_Fade++;
                             // On timeout, any unfound signs are marked found so they blink for the
                             // player. A timeout adds 0.2 fear, so five timeouts end the run.
@@ -1176,7 +1176,7 @@ namespace Bloody_Mary
                             {
                                 if (Found.Contains(false) == true)
                                 {
-                                    if (player.Video != video_losing[0] && player.Video != video_losing[1] && player.Video != video_losing[2] && player.Video != video_losing[3] && player.Video != video_losing[4] && player.Video != video_losing[5] && player.Video != video_losing[6]) player.Play(video_losing[MyMath.GetRandomInteger(0, video_losing.Length - 1)]);
+                                    if (player.Video != video_losing[0] && player.Video != video_losing[1] && player.Video != video_losing[2] && player.Video != video_losing[3] && player.Video != video_losing[4] && player.Video != video_losing[5] && player.Video != video_losing[6]) player.Play(video_losing[MyMath.GetRandomInteger(0, video_losing.Length)]);
                                 }
                                 for (int f = 0; f < Found.Count; f++) Found[f] = true;
                                 Add_Fear(0.2f);
@@ -1188,7 +1188,7 @@ namespace Bloody_Mary
                     }
                     else
                     {
-                        if (player.State == MediaState.Stopped) player.Play(video_between[MyMath.GetRandomInteger(0, video_between.Length - 1)]);
+                        if (player.State == MediaState.Stopped) player.Play(video_between[MyMath.GetRandomInteger(0, video_between.Length)]);
                         // After a win, the remaining time drains 5 ticks per update while adding
                         // 25 points per step. This shows the time bonus counting up.
                         if (Win_Round == true && Ghost_Fade < Ghost_Fade_Max)
@@ -1374,7 +1374,7 @@ namespace Bloody_Mary
                     // Round goes back by one so the final score reports the last round actually
                     // played, which is 20.
                     Round--;
-                    player.Play(video_won[MyMath.GetRandomInteger(0, video_won.Length - 1)]);
+                    player.Play(video_won[MyMath.GetRandomInteger(0, video_won.Length)]);
                 }
             }
             if (Win_Game == false)
@@ -1395,7 +1395,7 @@ namespace Bloody_Mary
                 Fear_Target = 1f;
                 Game_Over = true;
                 Game_Begin = false;
-                player.Play(video_lost[MyMath.GetRandomInteger(0, video_lost.Length - 1)]);
+                player.Play(video_lost[MyMath.GetRandomInteger(0, video_lost.Length)]);
             }
         }
 

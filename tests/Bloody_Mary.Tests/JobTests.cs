@@ -175,6 +175,7 @@ namespace Bloody_Mary.Tests
                 s.Choose(0, state.Play);
                 Array intro = s.Get<Array>("video_intro");
                 dynamic player = s.Get<object>("player");
+                Cue track = s.Get<Cue>("Music");
                 for (int c = 0; c < 4; c++)
                 {
                     s.Until(() => player.Video == intro.GetValue(c), 3000);
@@ -183,6 +184,9 @@ namespace Bloody_Mary.Tests
                 s.Until(() => s.Get<bool>("Game_Begin"), 3000);
                 Assert.Equal(0, s.Get<int>("Round"));
                 Assert.False(s.Get<bool>("Round_Begin"));
+                // The menu's track ended during the intro, so play starts another.
+                Assert.NotSame(track, s.Get<Cue>("Music"));
+                Assert.True(s.Get<Cue>("Music").IsPlaying);
             }
         }
 
