@@ -149,13 +149,12 @@ namespace Bloody_Mary.Tests
         [Fact]
         public void Highscores_screen_shows_the_saved_table()
         {
-            string folder = Directory.CreateTempSubdirectory().FullName;
             Game1.SaveGameData table = new Game1.SaveGameData();
             for (int r = 0; r < 10; r++) table.Scores[r] = new score { Name = "Row" + r, Score = 1000 - r * 100, Round = 10 - r };
-            Directory.CreateDirectory(Path.Combine(folder, "Bloody_Mary_Save"));
-            using (FileStream file = File.Create(Path.Combine(folder, "Bloody_Mary_Save", "Bloody_Mary_Save.sav"))) new XmlSerializer(typeof(Game1.SaveGameData)).Serialize(file, table);
-            using (Session s = new Session(folder))
+            using (Session s = new Session())
             {
+                Directory.CreateDirectory(Path.GetDirectoryName(s.Save_File));
+                using (FileStream file = File.Create(s.Save_File)) new XmlSerializer(typeof(Game1.SaveGameData)).Serialize(file, table);
                 s.To_Menu();
                 s.Choose(2, state.Highscores);
                 highscore shown = s.Get<highscore>("Highscore");
@@ -349,11 +348,10 @@ namespace Bloody_Mary.Tests
         [Fact]
         public void A_corrupt_save_says_so_and_returns_to_press_start()
         {
-            string folder = Directory.CreateTempSubdirectory().FullName;
-            Directory.CreateDirectory(Path.Combine(folder, "Bloody_Mary_Save"));
-            File.WriteAllText(Path.Combine(folder, "Bloody_Mary_Save", "Bloody_Mary_Save.sav"), "<SaveGameData><Scores>");
-            using (Session s = new Session(folder))
+            using (Session s = new Session())
             {
+                Directory.CreateDirectory(Path.GetDirectoryName(s.Save_File));
+                File.WriteAllText(s.Save_File, "<SaveGameData><Scores>");
                 s.To_Title();
                 s.Press(Session.Start);
                 s.Until(() => Guide.IsVisible);
