@@ -1120,6 +1120,7 @@ namespace Bloody_Mary
                                 if (player.State == MediaState.Playing && player.Video == video_intro[3]) player.Play(video_between[MyMath.GetRandomInteger(0, video_between.Length)]);
                                 //The Score is only incremented after a round - if you fail to make time, then you don't gain any points.
                                 if (Round > 0) Score += ((int)(Ghost_Fade_Max - Ghost_Fade) / 5) * 25;
+                                Update_Score_Display();
                                 New_Round();
                             }
                             MySoundBank.PlayCue("click");

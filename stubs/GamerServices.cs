@@ -65,7 +65,7 @@ namespace Microsoft.Xna.Framework.GamerServices
             Focus = focusButton;
             Box_Player = player;
             Old_Pad = GamePad.GetState(player);
-            Window_Title = Game.Window.Title;
+            Window_Title = Game.Window.Title ?? System.Reflection.Assembly.GetEntryAssembly().GetName().Name;
             Show_Box();
             return Box.Task;
         }
@@ -81,7 +81,7 @@ namespace Microsoft.Xna.Framework.GamerServices
             Keyboard_Prompt = title + " " + description + ": ";
             Keyboard_Default = defaultText;
             Typed_Text = "";
-            Window_Title = Game.Window.Title;
+            Window_Title = Game.Window.Title ?? System.Reflection.Assembly.GetEntryAssembly().GetName().Name;
             Game.Window.Title = Keyboard_Prompt;
             return Keyboard.Task;
         }

@@ -238,9 +238,8 @@ namespace Bloody_Mary.Tests
                         foreach (int g in s.Get<List<int>>("Ghosts")) Assert.True(seen.Add(g), "a set repeated a sign");
                     }
                 }
-                s.Until(() => s.Get<float>("Ghost_Fade") == s.Get<float>("Ghost_Fade_Max"), 1000, false);
-                Assert.Equal(s.Get<int>("Score").ToString("00000"), s.Get<string>("Score_Display"));
                 s.Press(Session.X);
+                Assert.Equal(s.Get<int>("Score").ToString("00000"), s.Get<string>("Score_Display"));
                 Assert.True(s.Get<bool>("Win_Game"));
                 Assert.True(s.Get<bool>("Game_Over"));
                 Assert.Equal(20, s.Get<int>("Round"));
