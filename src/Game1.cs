@@ -652,7 +652,7 @@ namespace Bloody_Mary
 			}
 			// Pulse is an angle in radians fed to Math.Sin for the pulsing text and pointer.
 			Pulse += 0.1f;
-			if (Pulse >= 360) Pulse -= 360;
+			if (Pulse >= MathHelper.TwoPi) Pulse -= MathHelper.TwoPi;
 		}
 		
 		private void Title_Draw()
@@ -1058,6 +1058,7 @@ namespace Bloody_Mary
                             Game_Begin = true;
                             Round_Begin = false;
                             MySoundBank.PlayCue("click");
+                            Music.Stop(AudioStopOptions.Immediate);
                             Music = MySoundBank.GetCue("track" + MyMath.GetRandomInteger(0, 2));
                             Music.Play();
                         }
@@ -1639,7 +1640,7 @@ namespace Bloody_Mary
                 {
                     try
                     {
-                        Error.Result = Microsoft.Xna.Framework.GamerServices.Guide.BeginShowMessageBox(Error.Player, Error.Title, Error.Text, Error.Buttons, 0, Microsoft.Xna.Framework.GamerServices.MessageBoxIcon.Alert, null, null);
+                        Error.Result = Microsoft.Xna.Framework.GamerServices.Guide.BeginShowMessageBox(Error.Player, Error.Title, Error.Text, Error.Buttons, 0, Error.Alert, null, null);
                         Error.Requested = false;
                     }
                     catch
@@ -1686,11 +1687,11 @@ namespace Bloody_Mary
             {
                 IAsyncResult Container_Result = Storage_Device.BeginOpenContainer(File_Name, null, null);
                 Container_Result.AsyncWaitHandle.WaitOne();
-                StorageContainer Container = Storage_Device.EndOpenContainer(Container_Result);
+                using StorageContainer Container = Storage_Device.EndOpenContainer(Container_Result);
                 Container_Result.AsyncWaitHandle.Close();
                 string FILENAME = File_Name + ".sav";
                 if (Container.FileExists(FILENAME)) Container.DeleteFile(FILENAME);
-                Stream Write = Container.CreateFile(FILENAME);
+                using Stream Write = Container.CreateFile(FILENAME);
                 XmlSerializer serializer = new XmlSerializer(typeof(SaveGameData));
                 // The live table must be copied into savegamedata before it is serialized.
                 Save_Set();
@@ -1733,13 +1734,14 @@ namespace Bloody_Mary
                         // A missing file is created empty, and the blank table is saved 30 updates
                         // later to fill it.
                         Stream Create = Storage_Container.CreateFile(FILENAME);
+                        Create.Close();
                         Create_Set();
                         SaveGameRequested = 30;
                         Storage_Container.Dispose();
                         DataLoaded = true;
                         return;
                     }
-                    Stream Read = Storage_Container.OpenFile(FILENAME, FileMode.Open);
+                    using Stream Read = Storage_Container.OpenFile(FILENAME, FileMode.Open);
                     XmlSerializer serializer = new XmlSerializer(typeof(SaveGameData));
                     savegamedata = (SaveGameData)serializer.Deserialize(Read);
                     Load_Set();
@@ -1755,6 +1757,7 @@ namespace Bloody_Mary
                 if (Container_Result == null) Error_Call((PlayerIndex)Primary_Pad, "Load Cancelled", "A Storage Device is required to play this game", new List<string>() { "Ok" }, Microsoft.Xna.Framework.GamerServices.MessageBoxIcon.Warning);
                 else if (Storage_Container == null) Error_Call((PlayerIndex)Primary_Pad, "Load Interrupted", "The Storage Device was removed while loading", new List<string>() { "Ok" }, Microsoft.Xna.Framework.GamerServices.MessageBoxIcon.Warning);
                 else Error_Call((PlayerIndex)Primary_Pad, "Save Corrupt", "Your SAVE file may have become corrupted.  Return to the Dashboard and delete " + File_Name + " from your Storage Device", new List<string>() { "Ok" }, Microsoft.Xna.Framework.GamerServices.MessageBoxIcon.Warning);
+                if (Storage_Container != null) Storage_Container.Dispose();
                 Press_Start = true;
                 FadeTo(state.Title);
             }

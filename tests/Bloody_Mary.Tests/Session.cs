@@ -141,8 +141,11 @@ namespace Bloody_Mary.Tests
         {
             To_Menu();
             Choose(0, state.Play);
+            Cue track = Get<Cue>("Music");
             Press(X);
             Assert.True(Get<bool>("Game_Begin"));
+            // The skip stops the menu's track before it starts another.
+            Assert.DoesNotContain(track, (List<Cue>)typeof(AudioEngine).GetField("ActiveCues", Private).GetValue(Get<AudioEngine>("MyAudioEngine")));
         }
 
         /// <summary>
