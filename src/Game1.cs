@@ -457,11 +457,11 @@ namespace Bloody_Mary
                 // After Back takes the player from the menu to "PRESS START", Back may still be
                 // held. Exit is armed again only once no pad reports Back, so that same press
                 // cannot also quit the game.
-                bool Start_Bool_GP0 = GamePad.GetState(PlayerIndex.One).Buttons.Back == ButtonState.Pressed;
-                bool Start_Bool_GP1 = GamePad.GetState(PlayerIndex.Two).Buttons.Back == ButtonState.Pressed;
-                bool Start_Bool_GP2 = GamePad.GetState(PlayerIndex.Three).Buttons.Back == ButtonState.Pressed;
-                bool Start_Bool_GP3 = GamePad.GetState(PlayerIndex.Four).Buttons.Back == ButtonState.Pressed;
-                if (Start_Bool_GP0 == false && Start_Bool_GP1 == false && Start_Bool_GP2 == false && Start_Bool_GP3 == false) Back_Pressed = false;
+                bool Back_Held_GP0 = GamePad.GetState(PlayerIndex.One).Buttons.Back == ButtonState.Pressed;
+                bool Back_Held_GP1 = GamePad.GetState(PlayerIndex.Two).Buttons.Back == ButtonState.Pressed;
+                bool Back_Held_GP2 = GamePad.GetState(PlayerIndex.Three).Buttons.Back == ButtonState.Pressed;
+                bool Back_Held_GP3 = GamePad.GetState(PlayerIndex.Four).Buttons.Back == ButtonState.Pressed;
+                if (Back_Held_GP0 == false && Back_Held_GP1 == false && Back_Held_GP2 == false && Back_Held_GP3 == false) Back_Pressed = false;
                 if (Back_Pressed == false)
                 {
                     // Any of the four pads can press Start, and the first pad found becomes
