@@ -66,7 +66,7 @@ namespace Bloody_Mary
         Cue                         Music;
 		#endregion
 		
-		#region Play Screen Variables
+		#region Title Screen Variables
 		string[]					Menu_Items					= new string[] { "Play", "Bloody Mary, Bloody Mary, Bloody Mary", "Highscores", "Music", "AldaTia", "Unlock Full Game" };
 		Color 						Text_Color					= Color.White;
 		Texture2D					image_title;
