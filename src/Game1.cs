@@ -279,7 +279,7 @@ namespace Bloody_Mary
 			if (State == state.Splash || State == state.MIROVIA)
 			{
                 Coin++;
-                if (Coin == 360 + 0) Coin = 0;
+                if (Coin == 360) Coin = 0;
 			}
             // If the Guide opens during play, the game pauses and remembers that the Guide caused
             // the pause. It only auto-resumes when this flag is set, so a manual pause survives
@@ -1649,7 +1649,7 @@ namespace Bloody_Mary
                 }
                 if (Error.Requested == false && Error.Result.IsCompleted == true)
                 {
-                    int? result = new int?();
+                    int? result = null;
                     // The result is routed by the box title. For "WARNING", button 1 quits to the
                     // title screen.
                     if (Error.Title == "WARNING")
